@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using CommonClass;
+using static LabelPrinter.CommonClass;
 
 namespace LabelPrinter
 {

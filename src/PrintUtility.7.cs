@@ -5,7 +5,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Drawing;
 using System.IO;
-using CommonClass;
+using static LabelPrinter.CommonClass;
 using ZXing.Common;
 using ZXing;
 using ZXing.QrCode;

@@ -102,5 +102,20 @@ namespace LabelPrinter
         public int printnum = 1;
         public int copynum = 1;
         public bool reverse = false;
+
+        /// <summary>
+        /// The name of the system's default printer, or "" where there is none.
+        /// </summary>
+        public static string GetDefaultPrinterName()
+        {
+            try
+            {
+                return new System.Drawing.Printing.PrinterSettings().PrinterName ?? "";
+            }
+            catch
+            {
+                return "";
+            }
+        }
     }
 }
