@@ -61,6 +61,13 @@ namespace LabelPrinter
 			public int datetimeoffset;
 		}
 
+		/// <summary>
+		/// The placeholder that label data stores for cSymbleChar, the degree Celsius sign.
+		/// </summary>
+		public const string midsymbol = "[C]";
+
+		public const string cSymbleChar = "℃";
+
 		public static List<char> HexSet = new List<char>
 		{
 			'0', '1', '2', '3', '4', '5', '6', '7', '8', '9',

@@ -110,13 +110,13 @@ namespace LabelPrinter
                 {
                     continue;
                 }
-                if (objlist[i].ObjectName.StartsWith("text:"))
+                if (objlist[i].ObjectName.StartsWith("barcode:"))
                 {
                     DrawBarcodeLabel(g, ryxpoint, objlist, objlist[i], 1.0f);
                 }
-                else if (objlist[i].ObjectName.StartsWith("barcode:"))
+                else if (objlist[i].ObjectName.StartsWith("text:"))
                 {
-                    // A barcode object with a texttype other than 0, 1 or 2 draws nothing.
+                    // A text object with a texttype other than 0, 1 or 2 draws nothing.
                     if (objlist[i].texttype == 0 || objlist[i].texttype == 2)
                     {
                         DrawLabelObject(g, ryxpoint, objlist, objlist[i], 1.0f);

@@ -231,7 +231,7 @@ namespace LabelPrinter
 					else if (storecontent[i].ObjectName.StartsWith(StringTable.StringTable.Get(22776)) && !storecontent[i].ReadIDOnly)
 					{
 						int num13 = 1;
-						string text2 = GetRFIDSerialData(storecontent, storecontent[i].datachild_IDs, storecontent[i].Variables);
+						string text2 = GetDataFromSource(storecontent, storecontent[i].datachild_IDs, storecontent[i].Variables);
 						// Variable or serial data takes priority over the stored object data. If
 						// both are empty, the object adds no command.
 						if (string.IsNullOrEmpty(text2))

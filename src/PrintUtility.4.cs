@@ -693,7 +693,7 @@ namespace LabelPrinter
             {
                 //根据VariableID字符串查找变量
                 int varid = int.Parse(varlist[i]);
-                int vindex = vars.FindIndex(x => x.thisVariableID == varid);
+                int vindex = vars.FindIndex(x => x.id == varid);
                 // Unknown IDs are skipped silently.
                 if (vindex > -1)
                 {

@@ -21,7 +21,7 @@ namespace LabelPrinter
             // Text built from the linked data objects and variables takes priority; the field's
             // own objectdata is used only when that result is null or empty, and nothing is drawn
             // when both are empty.
-            string text = Ug2Hsok2Mg(labelObjects, label.datachild_IDs, label.Variables);
+            string text = GetDataFromSource(labelObjects, label.datachild_IDs, label.Variables);
             if (string.IsNullOrEmpty(text))
             {
                 text = label.objectdata;

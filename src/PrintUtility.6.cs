@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
 using ZXing.Common;
 using ZXing;
 using System.Runtime.CompilerServices;
@@ -27,7 +25,7 @@ namespace LabelPrinter
             {
                 // Data from linked elements or variables comes first. The element's own fixed
                 // objectdata is used only when that result is null or empty.
-                string labelData = GetlabelData(labelObjects, o.datachild_IDs, o.Variables);
+                string labelData = GetDataFromSource(labelObjects, o.datachild_IDs, o.Variables);
                 
                 if (string.IsNullOrEmpty(labelData))
                 {
@@ -319,7 +317,7 @@ namespace LabelPrinter
                 Font textFont1 = null;
                 float chargap = o.chargap * editX;
 
-                if (o.barcodekind.IndexOf("QrCode") != -1)
+                if (o.barcodekind.IndexOf("QrCode") != -1 || barbitmap != null)
                 {
                     if (qrcodeBitmatrix != null)
                     {
@@ -569,7 +567,7 @@ namespace LabelPrinter
                 // caption is drawn, because caption positions are relative to the content box and
                 // not to the bars.
                 g.TranslateTransform(contentMargin.X, contentMargin.Y);
-                if (o.barcodekind.IndexOf("QrCode") != -1)
+                if (o.barcodekind.IndexOf("QrCode") != -1 || barbitmap != null)
                 {
                     if (qrcodeBitmatrix != null)
                     {

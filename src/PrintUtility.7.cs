@@ -619,7 +619,7 @@ namespace LabelPrinter
                 client_socket.ReceiveTimeout = 10000;
                 client_socket.SendBufferSize = 1024;
                 client_socket.Connect(ip_point);
-                string sendmsg = StringTable.StringTable.x18ZyIKtY(31536);
+                string sendmsg = StringTable.StringTable.Get(31536);
                 client_socket.Send(Encoding.UTF8.GetBytes(sendmsg));
                 // Only one byte of the reply is read.
                 byte[] recdata = new byte[1];

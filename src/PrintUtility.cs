@@ -224,7 +224,7 @@ namespace LabelPrinter
 					else
 					{
 						outputdata = true;
-						string thislabelrfidString = this.GetRFIDLabelValue(labelobjectlist, thislabelobject.datachild_IDs, thislabelobject.Variables);
+						string thislabelrfidString = this.GetDataFromSource(labelobjectlist, thislabelobject.datachild_IDs, thislabelobject.Variables);
 
 						if (string.IsNullOrEmpty(thislabelrfidString))
 						{
