@@ -32,7 +32,7 @@ namespace LabelPrinter
 		/// </summary>
 		private int failedReadCount = 0;
 		private string hostAddress;
-        private int listenPort = 0;       
+        private int listenPort = 9101;       
         private StringFormat stringFormat = null;
 
 		/// <summary>
@@ -308,7 +308,7 @@ namespace LabelPrinter
 						else if ((this.lastPrintedData.Length > 0) && (this.lastPrintedData.Length != tagData.Length))
 						{
 							//lastPrintedData不为空且读取数据长度不等于上一次读取数据长度
-							return "本次读取数据长度与上次读取数据长度不同\r\n本次读取数据：" + tagData + "\r\n上次读取数据：" + tagData + "\r\n";//不用提供下载错误信息
+							return "本次读取数据长度与上次读取数据长度不同\r\n本次读取数据：" + tagData + "\r\n上次读取数据：" + this.lastPrintedData + "\r\n";//不用提供下载错误信息
 						}
 					}
 
@@ -919,7 +919,7 @@ namespace LabelPrinter
 							if (String.Compare(datastring, "ok") != 0)
 							{
 								//返回的字符串不是系统发送出去的字符串 出错
-								messageclose = "收到了错误的读取数据 “" + datastring + "”" + "\r\n" + "预期应该是 “" + datastring + "”！";
+								messageclose = "收到了错误的读取数据 “" + datastring + "”" + "\r\n" + "预期应该是 “ok”！";
 							}
 							// The socket and listener are closed before any error return. The next
 							// label can then listen on the same port again.
