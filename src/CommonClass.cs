@@ -150,6 +150,7 @@ namespace LabelPrinter
 					}
 					// The device path starts after the 4-byte cbSize field.
 					string ptr = Marshal.PtrToStringAuto((IntPtr)(intPtr2 + 4));
+					Marshal.FreeHGlobal(intPtr2);
 					// Only devices whose path carries one of these two USB vendor IDs are kept.
 					if (ptr.IndexOf("#vid_04f9&") != -1 || ptr.IndexOf("#vid_17ef&") != -1)
 					{
@@ -162,7 +163,7 @@ namespace LabelPrinter
 				{
 					// The registry key is built from the device path with the "\\?\" prefix
 					// replaced by "#".
-					string name = "SYSTEM/CurrentControlSet/Enum/USB/" + arrayList[i].ToString().Replace("\\\\?\\", "#") + "/Device Parameters";
+					string name = "SYSTEM\\CurrentControlSet\\Enum\\USB\\" + arrayList[i].ToString().Replace("\\\\?\\", "#") + "\\Device Parameters";
 					try
 					{
 						RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(name);
@@ -170,6 +171,7 @@ namespace LabelPrinter
 						// An integer LocationInformation of 1 becomes "USB001". A string value is
 						// copied as is, because D3 applies only to numbers.
 						string text2 = "USB" + string.Format("{0:D3}", registryKey.GetValue("LocationInformation"));
+						registryKey.Close();
 						string text3 = arrayList[i].ToString().Split(new string[]
 						{
 							"#"

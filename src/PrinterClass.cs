@@ -64,7 +64,7 @@ namespace LabelPrinter
             }
         }
 
-        /// <summary>Writes the bytes to the USB device; false when there is no device path.</summary>
+        /// <summary>Writes the bytes to the USB device; false when there is no device path or the write fails.</summary>
         /// <param name="reserved">The callers pass false; nothing depends on it.</param>
         public static bool SendBytestoPrinterNoDriver(string devpath, byte[] bytes, bool reserved)
         {
@@ -72,8 +72,15 @@ namespace LabelPrinter
             {
                 return false;
             }
-            new ReadFromUSBClass(devpath).Send(bytes, SendTimeout);
-            return true;
+            try
+            {
+                new ReadFromUSBClass(devpath).Send(bytes, SendTimeout);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>The printer's reply on the USB device, empty when none came.</summary>
@@ -123,7 +130,14 @@ namespace LabelPrinter
         private static string Query(string devpath, string message, int timeout)
         {
             ReadFromUSBClass usb = new ReadFromUSBClass(devpath);
-            usb.Send(message);
+            try
+            {
+                usb.Send(message);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
             return usb.Read(ReplyBufferSize, timeout);
         }
 

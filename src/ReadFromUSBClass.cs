@@ -31,6 +31,9 @@ namespace LabelPrinter
         internal static extern bool ReadFile(SafeFileHandle hFile, IntPtr lpBuffer, int nNumberOfBytesToRead, ref int lpNumberOfBytesRead, IntPtr lpOverlapped);
 
         [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool CloseHandle(IntPtr hObject);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
         internal static extern int WaitForSingleObject(IntPtr hHandle, int dwMilliseconds);
         private readonly string _devicePathName;
 
@@ -80,25 +83,30 @@ namespace LabelPrinter
         }
 
         /// <summary>
-        /// Every exception is swallowed, so the caller cannot tell whether the write succeeded.
+        /// A failure, such as an empty array or a missing device, is thrown to the caller.
         /// </summary>
         public void Send(byte[] data, int timeout)
         {
+            IntPtr eventHandle = IntPtr.Zero, unmanagedBuffer = IntPtr.Zero, hObject = IntPtr.Zero;
             try
             {
                 bool flag = false;
-                IntPtr eventHandle = CreateEvent((IntPtr)0, false, flag, string.Empty);
+                eventHandle = CreateEvent((IntPtr)0, false, flag, string.Empty);
                 System.Threading.NativeOverlapped overlapped = CreateOverlapped(eventHandle);
-                IntPtr unmanagedBuffer = Marshal.AllocHGlobal(data.Length);
-                IntPtr hObject = Marshal.AllocHGlobal(Marshal.SizeOf((object)overlapped));
+                unmanagedBuffer = Marshal.AllocHGlobal(data.Length);
+                hObject = Marshal.AllocHGlobal(Marshal.SizeOf((object)overlapped));
                 Marshal.StructureToPtr((object)overlapped, hObject, flag);
                 using (SafeFileHandle deviceHandle = OpenDeviceHandle())
                 {
                     int num = 0;
-                    // An empty array makes data[0] throw, and the catch swallows that, so nothing
-                    // is sent.
+                    // An empty array makes data[0] throw, so nothing is sent.
                     if (!WriteFile(deviceHandle, ref data[0], data.Length, ref num, hObject))
                     {
+                        // Unless the write is pending (ERROR_IO_PENDING, 997), it failed.
+                        if (Marshal.GetLastWin32Error() != 997)
+                        {
+                            throw new System.ComponentModel.Win32Exception();
+                        }
                        int waitResult = WaitForSingleObject(eventHandle, timeout);
                         // The pending write is cancelled only on WAIT_TIMEOUT (258).
                         if (waitResult != 0 && waitResult == 258)
@@ -107,11 +115,15 @@ namespace LabelPrinter
                         }
                     }
                 }
+            }
+            finally
+            {
                 Marshal.FreeHGlobal(hObject);
                 Marshal.FreeHGlobal(unmanagedBuffer);
-            }
-            catch (Exception)
-            {
+                if (eventHandle != IntPtr.Zero)
+                {
+                    CloseHandle(eventHandle);
+                }
             }
         }
 
@@ -125,16 +137,17 @@ namespace LabelPrinter
             int NumberOfBytesRead = 0;
             byte[] Buffer = new byte[ReadBufferSize];
             string retVal;
+            IntPtr eventHandle = IntPtr.Zero, unmanagedBuffer = IntPtr.Zero, hObject = IntPtr.Zero;
             try
             {
                 // Auto-reset and initially unsignaled, so the wait returns only when the I/O
                 // completes or the timeout passes.
-                IntPtr eventHandle = CreateEvent((IntPtr)0, false, false, string.Empty);
+                eventHandle = CreateEvent((IntPtr)0, false, false, string.Empty);
                 System.Threading.NativeOverlapped overlapped = CreateOverlapped(eventHandle);
-                IntPtr unmanagedBuffer = Marshal.AllocHGlobal(ReadBufferSize);
+                unmanagedBuffer = Marshal.AllocHGlobal(ReadBufferSize);
                 // The overlapped structure is copied into unmanaged memory so the kernel has a
                 // fixed address to update while the read is pending.
-                IntPtr hObject = Marshal.AllocHGlobal(Marshal.SizeOf((object)overlapped));
+                hObject = Marshal.AllocHGlobal(Marshal.SizeOf((object)overlapped));
                 Marshal.StructureToPtr((object)overlapped, hObject, false);
                 // Opened read-only (GENERIC_READ, FILE_SHARE_READ, OPEN_EXISTING) with
                 // FILE_FLAG_OVERLAPPED, so ReadFile can return false while the read is still
@@ -153,10 +166,13 @@ namespace LabelPrinter
                                 GetOverlappedResult(HandleToDevice, hObject, ref NumberOfBytesRead, false);
                                 break;
 
-                            // 258 is WAIT_TIMEOUT. The byte count stays 0, so the method returns
-                            // null.
+                            // 258 is WAIT_TIMEOUT. The read is cancelled and waited for, so the
+                            // kernel no longer writes into the buffers when they are freed; unless
+                            // it completed meanwhile, the byte count stays 0 and null is returned.
                             case 258:
 
+                                CancelIo(HandleToDevice);
+                                GetOverlappedResult(HandleToDevice, hObject, ref NumberOfBytesRead, true);
                                 break;
 
                             default:
@@ -177,12 +193,19 @@ namespace LabelPrinter
                 {
                     retVal = null;
                 }
-                Marshal.FreeHGlobal(hObject);
-                Marshal.FreeHGlobal(unmanagedBuffer);
             }
             catch (Exception)
             {
                 retVal = null;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(hObject);
+                Marshal.FreeHGlobal(unmanagedBuffer);
+                if (eventHandle != IntPtr.Zero)
+                {
+                    CloseHandle(eventHandle);
+                }
             }
             return retVal;
         }
