@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Xml;
 using System.Xml.Serialization;
+using LabelPrinter.Properties;
 using zlib;
 
 namespace LabelPrinter
@@ -159,8 +160,8 @@ List<LabelObject>
                 {
                     // The header's fourth space-separated token is read as hexadecimal and gives
                     // the compressed size of the parameter block. For example, "1A4" gives 420
-                    // bytes. If the header has no space, the size stays 0, and the decompressed
-                    // block comes back empty, so the method returns "".
+                    // bytes. If the header has no space, the size stays 0, the block does not
+                    // decompress, and the method returns an error.
                     unzip_len = Convert.ToInt32(helpstr.Split(new string[] { " " }, StringSplitOptions.None)[3], 16);
                 }
                 // The extra 1 skips the zero byte that ends the header, so bufferpos now points at
@@ -176,7 +177,7 @@ List<LabelObject>
                 unzip_buffer = UncompressGZip(unzip_buffer);
                 if (unzip_buffer == null || unzip_buffer.Length == 0)
                 {
-                    return "";
+                    return Resources.LSFUtility_OpenLabel_标签文件已损坏;
                 }
                 string labelparastr = System.Text.Encoding.UTF8.GetString(unzip_buffer);
                 LabelParameter labelpara = (LabelParameter)DeserializeObject(typeof(LabelParameter),
@@ -207,14 +208,14 @@ List<LabelObject>
 
                 unzip_buffer = new byte[labelpara.LabelObjectListLength];
                 Buffer.BlockCopy(nfilecontent, bufferpos, unzip_buffer, 0, unzip_buffer.Length);
-                // The caller's list is cleared before decompression. If decompression then fails
-                // and the method returns early, the caller is left with an empty list, not the old
-                // objects.
+                // The caller's list is cleared before decompression. If decompression then fails,
+                // the method returns an error and the caller is left with an empty list, not the
+                // old objects.
                 LabelObjectList.Clear();
                 unzip_buffer = UncompressGZip(unzip_buffer);
                 if (unzip_buffer == null || unzip_buffer.Length == 0)
                 {
-                    return "";
+                    return Resources.LSFUtility_OpenLabel_标签文件已损坏;
                 }
                 string LabelObjectListString = System.Text.Encoding.UTF8.GetString(unzip_buffer);
                 try
@@ -259,6 +260,8 @@ List<LabelObject>
             }
             catch (Exception)
             {
+                // The callers return null for a failed copy, not a partial result.
+                throw;
             }
         }
 

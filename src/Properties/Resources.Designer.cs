@@ -108,5 +108,10 @@ namespace LabelPrinter.Properties
         {
             get { return ResourceManager.GetString("PrintUtility_PrintLabel_写入的数据", Culture); }
         }
+
+        internal static string LSFUtility_OpenLabel_标签文件已损坏
+        {
+            get { return ResourceManager.GetString("LSFUtility_OpenLabel_标签文件已损坏", Culture); }
+        }
     }
 }

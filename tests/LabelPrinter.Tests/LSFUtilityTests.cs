@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using LabelPrinter;
+using LabelPrinter.Properties;
 using Xunit;
 
 namespace LabelPrinter.Tests
@@ -112,20 +113,26 @@ namespace LabelPrinter.Tests
         }
 
         [Fact]
-        public void OpenLabel_ReportsAMissingFileAndAnEmptyHeader()
+        public void OpenLabel_ReportsAMissingFileAndBlocksThatDoNotDecompress()
         {
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lsf");
             string result = Open(missing, out ZMPrinter printer, out ZMLabel label, out List<LabelObject> objects);
             Assert.Contains(Path.GetFileName(missing), result);
 
-            // Without a space in the header the first block has length 0 and nothing is read.
+            // Without a space in the header the parameter block has length 0, which is no zlib data.
             string path = Path.GetTempFileName();
             File.WriteAllBytes(path, Encoding.UTF8.GetBytes("<Template>\0garbage"));
             result = Open(path, out printer, out label, out objects);
-            File.Delete(path);
-            Assert.Equal("", result);
+            Assert.Equal(Resources.LSFUtility_OpenLabel_标签文件已损坏, result);
             Assert.Equal(203, printer.printerdpi);
-            Assert.Single(objects);
+
+            // The object list's checksum, its last byte, no longer matches.
+            byte[] template = SampleTemplate();
+            template[template.Length - 1] ^= 0xFF;
+            File.WriteAllBytes(path, template);
+            result = Open(path, out printer, out label, out objects);
+            File.Delete(path);
+            Assert.Equal(Resources.LSFUtility_OpenLabel_标签文件已损坏, result);
         }
     }
 }
