@@ -29,6 +29,7 @@ namespace LabelPrinter
                 // network read before the caller can send the next command.
                 AutoResetEvent threadsleepevent = new AutoResetEvent(false);          //信号池    Ready for signal! 
                 threadsleepevent.WaitOne(500);
+                threadsleepevent.Dispose();
             }
             return restr;
         }
@@ -48,6 +49,7 @@ namespace LabelPrinter
                 // read.
                 AutoResetEvent threadsleepevent = new AutoResetEvent(false);          //信号池    Ready for signal! 
                 threadsleepevent.WaitOne(500);
+                threadsleepevent.Dispose();
             }
             return restr;
 
@@ -305,6 +307,7 @@ namespace LabelPrinter
             g.Dispose();
             if (String.Compare(basestation7F7F, "#ERROR#") == 0)
             {
+                bp.Dispose();
                 return null;
             }
 
@@ -312,7 +315,9 @@ namespace LabelPrinter
             // describe the rotated bitmap. This must happen before the PCX conversion.
             if (printer.pageDirection == 2)
             {
-                bp = RotateBitmap(bp, 90);
+                Bitmap rotated = RotateBitmap(bp, 90);
+                bp.Dispose();
+                bp = rotated;
                 float ftemp = pagewidth;
                 pagewidth = pageheight;
                 pageheight = ftemp;
@@ -320,7 +325,9 @@ namespace LabelPrinter
 
             if (printer.reverse)
             {
-                bp = RotateBitmap(bp, 180);
+                Bitmap rotated = RotateBitmap(bp, 180);
+                bp.Dispose();
+                bp = rotated;
             }
 
             // Conversion runs after all rotations, so the PCX data has the final orientation.
@@ -328,6 +335,8 @@ namespace LabelPrinter
             BMPtoPCX bmpTopcx = new BMPtoPCX();
             bmpTopcx.BmpImage = returnimg;
             Byte[] PCXByte = bmpTopcx.GetPcxByte();
+            returnimg.Dispose();
+            bp.Dispose();
 
             string selecttext = "";
 
@@ -399,9 +408,9 @@ namespace LabelPrinter
 
             gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("\r\n"));
 
-            // This line opens the print format that refers to the downloaded graphic by the same
+            // This line opens the print format that recalls the downloaded graphic by the same
             // name.
-            gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("^XA^ID" + bmpfilename + ",#\r\n"));
+            gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("^XA^XG" + bmpfilename + ",1,1^FS\r\n"));
 
             if (!String.IsNullOrEmpty(basestation7F7F))
             {
@@ -411,11 +420,11 @@ namespace LabelPrinter
             // the USB variant closes with ^FS here.
             if (printer.printerinterface == PrinterStyle.RFID_USB || printer.printerinterface == PrinterStyle.GJB_USB || printer.printerinterface == PrinterStyle.GBGM_USB)
             {
-                gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("PQ1^FS"));
+                gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("^PQ1^FS"));
             }
             else if (printer.printerinterface == PrinterStyle.RFID_NET || printer.printerinterface == PrinterStyle.GJB_NET || printer.printerinterface == PrinterStyle.GBGM_NET)
             {
-                gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("PQ1"));
+                gzplbyte.AddRange(System.Text.Encoding.UTF8.GetBytes("^PQ1"));
             }
             else
             {

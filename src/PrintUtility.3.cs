@@ -53,6 +53,7 @@ namespace LabelPrinter
 			// onto its neighbours.
 			Region clip = new Region(new Rectangle(point, new Size(num4, num5)));
 			whiteBoardGraphics.Clip = clip;
+			clip.Dispose();
 			// These flags make the GB/GM mode line and the HF encoder setup line appear only once
 			// per call.
 			bool flag = false;

@@ -382,13 +382,12 @@ namespace LabelPrinter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string ToHexString(string s, Encoding encode)
         {
-            // Each byte is written with no zero padding, so values below 0x10 produce one hex
-            // digit and the output cannot be split back into bytes reliably.
+            // Each byte is written as two hex digits, so values below 0x10 keep their leading zero.
             byte[] b = encode.GetBytes(s);//按照指定编码将string编程字节数组
             string result = string.Empty;
             for (int i = 0; i < b.Length; i++)//逐字节变为16进制字符
             {
-                result += Convert.ToString(b[i], 16);
+                result += Convert.ToString(b[i], 16).PadLeft(2, '0');
             }
             return result.ToUpper();
         }
@@ -421,13 +420,15 @@ namespace LabelPrinter
             {
                 if (FindFreePort(currentUsePrinter))
                 {
+                    TcpListener l_tl = null;
+                    Socket l_s = null;
                     try
                     {
                         string queryString = "";
                         // Opens a local listener first so the printer can connect back with its
                         // reply; it must be started before the read command is sent or the reply
                         // has nowhere to go.
-                        TcpListener l_tl = new TcpListener(IPAddress.Parse(hostAddress), listenPort);
+                        l_tl = new TcpListener(IPAddress.Parse(hostAddress), listenPort);
                         l_tl.Start();
                         // Tells the printer which host and port to call back on and to keep the
                         // connection open.
@@ -435,9 +436,10 @@ namespace LabelPrinter
                         PrinterClass.SendBytestoPrinterByNet(currentUsePrinter.printernetip, System.Text.Encoding.UTF8.GetBytes(connect_str));
                         string read_str = "<read><uhf serialadd=\"" + sa.ToString() + "\" length=\"" + l.ToString() + "\" cardtype=\"" + c.ToString() + "\" /></read>";
                         PrinterClass.SendBytestoPrinterByNet(currentUsePrinter.printernetip, System.Text.Encoding.UTF8.GetBytes(read_str));
-                        // Blocks until the printer connects back; ReceiveTimeout applies only to
-                        // the Receive after this, not to the accept.
-                        Socket l_s = l_tl.AcceptSocket();
+                        // Waits at most the timeout for the printer to connect back, as the
+                        // Receive after it does.
+                        if (!l_tl.Server.Poll(to * 1000, SelectMode.SelectRead)) throw new SocketException(10060);
+                        l_s = l_tl.AcceptSocket();
                         l_s.ReceiveTimeout = to;
                         byte[] readBytes = new byte[512];
                         // A single Receive of up to 512 bytes; a reply split over several packets
@@ -461,7 +463,10 @@ namespace LabelPrinter
                     catch (System.Exception)
                     {
                         // Any socket, parse or send failure yields an empty string,
-                        // indistinguishable from an empty reply.
+                        // indistinguishable from an empty reply; the socket and the listener
+                        // are closed, so the port is free for the next read.
+                        l_s?.Close();
+                        l_tl?.Stop();
                         return "";
                     }
                 }
@@ -486,11 +491,12 @@ namespace LabelPrinter
             {
                 if (FindFreePort(currentUsePrinter))
                 {
-
+                    TcpListener l_tl = null;
+                    Socket l_s = null;
                     try
                     {
                         string queryString = "";
-                        TcpListener l_tl = new TcpListener(IPAddress.Parse(hostAddress), listenPort);
+                        l_tl = new TcpListener(IPAddress.Parse(hostAddress), listenPort);
                         l_tl.Start();
                         string connect_str = "<set><device netip=\"" + listenPort.ToString() + "\" tcpip=\"" + hostAddress + "\" endmode=\"alwaysopen\" keeptime=\"5\" /></set>";
                         PrinterClass.SendBytestoPrinterByNet(currentUsePrinter.printernetip, System.Text.Encoding.UTF8.GetBytes(connect_str));
@@ -498,7 +504,8 @@ namespace LabelPrinter
                         // takes l, length takes c and cardtype takes t; sa is not sent.
                         string read_str = "<read><rfid serialadd=\"" + l.ToString() + "\" length=\"" + c.ToString() + "\" cardtype=\"" + t.ToString() + "\" /></read>";
                         PrinterClass.SendBytestoPrinterByNet(currentUsePrinter.printernetip, System.Text.Encoding.UTF8.GetBytes(read_str));
-                        Socket l_s = l_tl.AcceptSocket();
+                        if (!l_tl.Server.Poll(to * 1000, SelectMode.SelectRead)) throw new SocketException(10060);
+                        l_s = l_tl.AcceptSocket();
                         l_s.ReceiveTimeout = to;
                         byte[] readBytes = new byte[512];
                         int k = l_s.Receive(readBytes, readBytes.Length, SocketFlags.None);
@@ -533,6 +540,8 @@ namespace LabelPrinter
                     }
                     catch (System.Exception)
                     {
+                        l_s?.Close();
+                        l_tl?.Stop();
                         return "";
                     }
                 }

@@ -609,24 +609,25 @@ namespace LabelPrinter
                 return -502;
             }
 
+            Socket client_socket = null;
             try
             {
                 IPAddress ip = IPAddress.Parse(thiszmprinter.printernetip);
                 int port = 59100;
                 IPEndPoint ip_point = new IPEndPoint(ip, port);
-                Socket client_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                client_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 //10秒超时时间
                 client_socket.ReceiveTimeout = 10000;
                 client_socket.SendBufferSize = 1024;
                 client_socket.Connect(ip_point);
                 string sendmsg = StringTable.StringTable.Get(31536);
                 client_socket.Send(Encoding.UTF8.GetBytes(sendmsg));
-                // Only one byte of the reply is read.
+                // Only one byte of the reply is read; a closed connection reads none.
                 byte[] recdata = new byte[1];
-                client_socket.Receive(recdata, recdata.Length, SocketFlags.None);
+                int received = client_socket.Receive(recdata, recdata.Length, SocketFlags.None);
                 client_socket.Shutdown(SocketShutdown.Both);
                 client_socket.Close();
-                string recStr = System.Text.Encoding.ASCII.GetString(recdata);
+                string recStr = System.Text.Encoding.ASCII.GetString(recdata, 0, received);
                 if (!string.IsNullOrEmpty(recStr))
                 {
                     try
@@ -647,6 +648,7 @@ namespace LabelPrinter
             }
             catch (Exception)
             {
+                client_socket?.Close();
                 return -504;
             }
         }
@@ -743,7 +745,7 @@ namespace LabelPrinter
             int ms = 100;
             if (CurrentZmLabel.labelheight > 0 && CurrentZmPrinter.printSpeed > 0)
                 ms = (int)(CurrentZmLabel.labelheight * 1000.0f / (CurrentZmPrinter.printSpeed * 25.4f) + 0.5f);
-            new AutoResetEvent(false).WaitOne(ms + 100);
+            Thread.Sleep(ms + 100);
         }
     }
 }

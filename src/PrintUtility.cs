@@ -520,7 +520,7 @@ namespace LabelPrinter
 						msDelay = (int)((float)thiszmlabel.labelheight * 1000f / ((float)thiszmprinter.printSpeed * 25.4f) + 0.5f);
 					}
 
-					new AutoResetEvent(false).WaitOne(msDelay + 1000);//延时， 等待上一张标签打印完毕
+					Thread.Sleep(msDelay + 1000);//延时， 等待上一张标签打印完毕
 				}
 
 				// Once failures reach the RFID object's error limit, printing stops with a count
@@ -907,11 +907,25 @@ namespace LabelPrinter
 						{
 
 
-							// AcceptSocket blocks until the printer connects back. Exactly 2 bytes
-							// are read and compared with "ok".
+							// Waits at most 10 s, as the USB reply wait above, for the printer to
+							// connect back and reply. Exactly 2 bytes are read and compared with "ok".
+							if (!listener.Server.Poll(10000000, SelectMode.SelectRead))
+							{
+								listener.Stop();
+								return Resources.PrintUtility_PrintLabel_无法与打印机连接;
+							}
 							Socket m_Socket = listener.AcceptSocket();
+							m_Socket.ReceiveTimeout = 10000;
 							byte[] recvbuf = new byte[2];
-							m_Socket.Receive(recvbuf, recvbuf.Length, SocketFlags.None);
+							try
+							{
+								m_Socket.Receive(recvbuf, recvbuf.Length, SocketFlags.None);
+							}
+							catch (SocketException)
+							{
+								// No reply in time: the bytes stay zero and the mismatch below is
+								// returned once the socket and the listener are closed.
+							}
 							string datastring = Encoding.ASCII.GetString(recvbuf);//收到的数据 是 listenPort 端口接收到的字符串
 
 							//判断收到字符串是否为执行了 读取RFID 的命令
@@ -941,6 +955,8 @@ namespace LabelPrinter
 				}
 				else
 				{
+					// The listener for the printer's reply is stopped, so the port is free again.
+					listener?.Stop();
 					//返回打印机错误
 					if ((thiszmprinter.printerinterface == PrinterStyle.USB)
                         || (thiszmprinter.printerinterface == PrinterStyle.RFID_USB)

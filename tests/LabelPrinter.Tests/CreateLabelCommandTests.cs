@@ -29,7 +29,7 @@ namespace LabelPrinter.Tests
             Assert.True(dg.Success);
             int start = dg.Index + dg.Length;
             int count = int.Parse(dg.Groups[2].Value);
-            Assert.Equal(start + count, text.IndexOf("\r\n^XA^ID" + dg.Groups[1].Value + ",#\r\n", start, StringComparison.Ordinal));
+            Assert.Equal(start + count, text.IndexOf("\r\n^XA^XG" + dg.Groups[1].Value + ",1,1^FS\r\n", start, StringComparison.Ordinal));
             byte[] pcx = new byte[count];
             Array.Copy(command, start, pcx, 0, count);
             Assert.Equal(new byte[] { 0x0A, 5, 1, 1 }, new[] { pcx[0], pcx[1], pcx[2], pcx[3] });
@@ -78,8 +78,8 @@ namespace LabelPrinter.Tests
             string text = Latin1.GetString(command);
             // No ^PR for a speed past 8; direction 2 turns the page, so width and height swap.
             Assert.StartsWith("^XA^XFE:ZM_AUTO.ZPL^FS^MD10^FS^PW240^FS^LL400^MNN^MMC^POI^FS\r\n", text);
-            Assert.Contains(",#\r\nPQ1^FS~DG", text);
-            Assert.DoesNotContain("^PQ", text);
+            Assert.Contains(",1,1^FS\r\n^PQ1^FS~DG", text);
+            Assert.DoesNotContain("^MMP", text);
             Assert.Equal(new[] { 240, 400 }, CheckPcx(command));
         }
     }

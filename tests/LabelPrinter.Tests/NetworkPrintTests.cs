@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using LabelPrinter;
 using LabelPrinter.Properties;
 using NetPrinter;
@@ -126,7 +127,8 @@ namespace LabelPrinter.Tests
             Assert.Equal(PrinterStyle.RFID_NET, printer.printerinterface);
             Assert.Equal("12345678", rfid.Variables[0].data);
             Assert.Equal("12345678", text.Variables[0].data);
-            string sent = fixture.Received(from, "PQ1~DG");
+            string sent = fixture.Received(from, "^PQ1~DG");
+            Assert.Contains(",1,1^FS\r\n^PQ1~DG", sent);
             Assert.Contains("<read><uhf serialadd=\"0\" length=\"0\" cardtype=\"2\" /></read>", sent);
             Assert.Matches("\r\n\\d+,127\\.0\\.0\\.1\r\n\\^XA\\^XFE", sent);
 
@@ -169,6 +171,20 @@ namespace LabelPrinter.Tests
             long from = fixture.LogLength;
             Assert.Equal("D4C3B2A1", new PrintUtility().GetHFTagData(NetPrinter(), label, 1, 2, 3, 4, 1000));
             Assert.Contains("<read><rfid serialadd=\"2\" length=\"3\" cardtype=\"4\" /></read>", fixture.Received(from, "<read>"));
+        }
+
+        [Fact]
+        public void TagReads_GiveUpWhenThePrinterNeverCallsBack()
+        {
+            // Nothing listens on 127.0.0.2, so no printer calls back.
+            ZMPrinter printer = new ZMPrinter { printerinterface = PrinterStyle.NET, printernetip = "127.0.0.2" };
+            PrintUtility print = new PrintUtility();
+            Task<string> uhf = Task.Run(() => print.GetUHFTagData(printer, label, 1, 2, 3, 500));
+            Assert.True(uhf.Wait(5000));
+            Assert.Equal("", uhf.Result);
+            Task<string> hf = Task.Run(() => print.GetHFTagData(printer, label, 1, 2, 3, 4, 500));
+            Assert.True(hf.Wait(5000));
+            Assert.Equal("", hf.Result);
         }
 
         [Fact]
