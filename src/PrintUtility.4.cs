@@ -860,12 +860,12 @@ namespace LabelPrinter
                         string thisLayout = CurrentLabelObject.texttemplate;
                         if (thisLayout.Length > 0)
                         {
-                            // "P:" templates are passed to double.ToString as a format; data that
+                            // What follows "P:" is passed to double.ToString as a format; data that
                             // is not a number throws and is swallowed below, leaving the text
                             // unformatted.
                             if (thisLayout.StartsWith("P:"))//小数类型格式化
                             {
-                                fixedResult = Convert.ToDouble(result).ToString(thisLayout);
+                                fixedResult = Convert.ToDouble(result).ToString(thisLayout.Substring(2));
                             }
                             else if (thisLayout.IndexOf("合") == -1 && thisLayout.IndexOf("集") == -1)
                             {

@@ -294,7 +294,8 @@ namespace LabelPrinter
                     }
                     // Squeeze factor, applied later as a horizontal scale. Example: a 600-pixel
                     // block in a 472-pixel field gives 472 / 600 = 0.787. Text that already fits
-                    // is never stretched.
+                    // is never stretched. A squeezed block keeps its own width, which the squeeze
+                    // brings to the field width; one that fits takes the field width.
                     if (blockWidth > maxWidth)
                     {
                         label.charHZoom = maxWidth / blockWidth;
@@ -302,8 +303,8 @@ namespace LabelPrinter
                     else
                     {
                         label.charHZoom = 1;
+                        blockWidth = maxWidth;
                     }
-                    blockWidth = maxWidth;
                 }
             }
             string[] drawLines;
@@ -362,12 +363,9 @@ namespace LabelPrinter
                             }
                         }
                     }
-                    if (lineIndex == drawLines.Length - 1)
-                    {
-                        // If the last line is empty, blockHeight is never set and stays zero, so
-                        // no background is visible.
-                        blockHeight = offsetY + lineHeight;
-                    }
+                    // The block ends at the last non-empty line, so a trailing line break adds
+                    // no height.
+                    blockHeight = offsetY + lineHeight;
                 }
             }
             // Translating before rotating makes the field turn about its own top-left corner.

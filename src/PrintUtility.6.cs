@@ -918,6 +918,8 @@ namespace LabelPrinter
             }
             catch (Exception)
             {
+                // A failure after the transforms were set must not shift the elements after it.
+                g.ResetTransform();
             }
         }
     }

@@ -352,6 +352,7 @@ namespace LabelPrinter
                 int currRow = -1;
                 int currColumn = 0;
                 float blackXPox = 0;
+                SolidBrush backBrush = new SolidBrush(backcolor), foreBrush = new SolidBrush(forecolor);
                 for (int i = 0; i < bitmatrix.Length; i++)
                 {
                     // Each group of Bytes_Width bytes starts a new row; padding bits past
@@ -372,12 +373,12 @@ namespace LabelPrinter
                             blackXPox = currColumn * PDF_barscale;
                             // A set bit is painted in backcolor and a clear bit in forecolor, so
                             // the colours passed in decide which modules come out dark.
-                            bitmapGraphics.FillRectangle(new SolidBrush(backcolor), blackXPox, currRow * Y_Module_Size, PDF_barscale, Y_Module_Size);
+                            bitmapGraphics.FillRectangle(backBrush, blackXPox, currRow * Y_Module_Size, PDF_barscale, Y_Module_Size);
                         }
                         else
                         {
                             blackXPox = currColumn * PDF_barscale;
-                            bitmapGraphics.FillRectangle(new SolidBrush(forecolor), blackXPox, currRow * Y_Module_Size, PDF_barscale, Y_Module_Size);
+                            bitmapGraphics.FillRectangle(foreBrush, blackXPox, currRow * Y_Module_Size, PDF_barscale, Y_Module_Size);
                         }
                         currColumn++;
                         if (currColumn == p417.BitColumns)
@@ -386,6 +387,8 @@ namespace LabelPrinter
                         }
                     }
                 }
+                backBrush.Dispose();
+                foreBrush.Dispose();
                 bitmapGraphics.Dispose();
                 int newwidth = (int)(srcbitmap.Width * outputscale + 0.5f);
                 int newheight = (int)(srcbitmap.Height * outputscale + 0.5f);

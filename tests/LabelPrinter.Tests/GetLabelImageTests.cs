@@ -94,6 +94,42 @@ namespace LabelPrinter.Tests
             Assert.False(Ink(label, new Rectangle(630, 40, 160, 180)));
         }
 
+        private static Bitmap Image(params LabelObject[] objects)
+        {
+            // 60 x 30 mm at 203 dpi, 8 dots a millimetre.
+            return new PrintUtility().GetLabelImage(new ZMPrinter(), new ZMLabel { labelwidth = 60, labelheight = 30 }, new List<LabelObject>(objects), 0);
+        }
+
+        private static byte[] Png(Bitmap image)
+        {
+            MemoryStream png = new MemoryStream();
+            image.Save(png, ImageFormat.Png);
+            return png.ToArray();
+        }
+
+        [Fact]
+        public void GetLabelImage_SqueezesATextBlockAndFillsItsFieldBehindIt()
+        {
+            // White text on black, twice as wide as its 20 mm field, ending with a line break.
+            LabelObject block = Templates.Text("text:1", "WWWWWWWWWWWWWWWWWWWW\n", 10, 10);
+            block.texttype = 1;
+            block.textwidth = 20;
+            block.textwidthbeyound = 1;
+            block.blackbackground = true;
+            Bitmap label = Image(block);
+            Assert.True(Ink(label, new Rectangle(200, 85, 35, 15)));
+            Assert.False(Ink(label, new Rectangle(250, 70, 100, 60)));
+        }
+
+        [Fact]
+        public void GetLabelImage_FormatsANumberByItsPTemplate()
+        {
+            LabelObject formatted = Templates.Text("text:1", "12.345", 2, 2);
+            formatted.textusetemplate = true;
+            formatted.texttemplate = "P:0.00";
+            Assert.Equal(Png(Image(Templates.Text("text:1", "12.35", 2, 2))), Png(Image(formatted)));
+        }
+
         [Fact]
         public void GetLabelImage_GivesNullForNoObjects()
         {
