@@ -334,8 +334,10 @@ namespace LabelPrinter
                         {
                             Rectangle bound = this.GetBound();
                             bound.Inflate(HalfGrab,HalfGrab);
-                            Region regin = new Region(bound);
-                            return regin.IsVisible(x,y);
+                            using (Region regin = new Region(bound))
+                            {
+                                return regin.IsVisible(x,y);
+                            }
                         }
                         else if(this.rectangleclass == 1)
                         {
@@ -367,8 +369,11 @@ namespace LabelPrinter
                             gp.AddRectangle(r3);
                             gp.AddRectangle(r4);
 
-                            Region region = new Region(gp);
-                            return region.IsVisible(x,y);
+                            using (gp)
+                            using (Region region = new Region(gp))
+                            {
+                                return region.IsVisible(x,y);
+                            }
                         }
                         else //circle
                         {
@@ -397,8 +402,11 @@ namespace LabelPrinter
                             gp.AddRectangle(r2);
                             gp.AddRectangle(r3);
                             gp.AddRectangle(r4);
-                            Region region = new Region(gp);
-                            return region.IsVisible(x,y);
+                            using (gp)
+                            using (Region region = new Region(gp))
+                            {
+                                return region.IsVisible(x,y);
+                            }
                         }
                     }
                     else
@@ -419,12 +427,14 @@ namespace LabelPrinter
                             inner.Inflate(-nearpixel,-nearpixel);
                             outer.Inflate(nearpixel,nearpixel);
 
-                            Region region = new Region(outer);
-                            // Removing the inner rectangle from the outer one leaves a ring around
-                            // the edge. If the bound is smaller than 2*nearpixel, inner becomes
-                            // empty and the whole outer box counts.
-                            region.Exclude(inner);
-                            return region.IsVisible(x,y);
+                            using (Region region = new Region(outer))
+                            {
+                                // Removing the inner rectangle from the outer one leaves a ring
+                                // around the edge. If the bound is smaller than 2*nearpixel, inner
+                                // becomes empty and the whole outer box counts.
+                                region.Exclude(inner);
+                                return region.IsVisible(x,y);
+                            }
                         }
                         else if(this.rectangleclass == 1) //radius-corner rect
                         {
@@ -462,12 +472,16 @@ namespace LabelPrinter
                             gpOuter.AddRectangle(r3);
                             gpOuter.AddRectangle(r4);
 
-                            Region region = new Region(gpOuter);
-                            // The inner path is removed after the corner squares were added to the
-                            // outer path, so a corner square that overlaps the inner shape loses
-                            // that overlap.
-                            region.Exclude(gpInner);
-                            return region.IsVisible(x,y);
+                            using (gpInner)
+                            using (gpOuter)
+                            using (Region region = new Region(gpOuter))
+                            {
+                                // The inner path is removed after the corner squares were added to
+                                // the outer path, so a corner square that overlaps the inner shape
+                                // loses that overlap.
+                                region.Exclude(gpInner);
+                                return region.IsVisible(x,y);
+                            }
                         }
                         else //circle
                         {
@@ -500,9 +514,13 @@ namespace LabelPrinter
                             gpOuter.AddRectangle(r2);
                             gpOuter.AddRectangle(r3);
                             gpOuter.AddRectangle(r4);
-                            Region region = new Region(gpOuter);
-                            region.Exclude(gpInner);
-                            return region.IsVisible(x,y);
+                            using (gpInner)
+                            using (gpOuter)
+                            using (Region region = new Region(gpOuter))
+                            {
+                                region.Exclude(gpInner);
+                                return region.IsVisible(x,y);
+                            }
                         }
                     }                   
                 }
@@ -512,8 +530,10 @@ namespace LabelPrinter
                     // HalfGrab on each side.
                     Rectangle bound = this.GetBound();
                     bound.Inflate(HalfGrab,HalfGrab);	//Inflate
-                    Region regin = new Region(bound);
-                    return regin.IsVisible(x,y);
+                    using (Region regin = new Region(bound))
+                    {
+                        return regin.IsVisible(x,y);
+                    }
                 }
             }
             catch

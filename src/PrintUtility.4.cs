@@ -773,8 +773,8 @@ namespace LabelPrinter
                 {
                     float last_word_size_len = 0;
                     last_word_size_len = gp.MeasureString(w.ToString(), fontType, 0, stringFormat).Width;
+                    using (Brush brush1 = new SolidBrush(drawingcolor))
                     {
-                        Brush brush1 = new SolidBrush(drawingcolor);
                         gp.DrawString(w.ToString(), fontType, brush1, newlinepoint, stringFormat);
                         // Each glyph advances by its own measured width plus the interval,
                         // starting from the given point.
@@ -784,8 +784,10 @@ namespace LabelPrinter
             }
             else
             {
-                Brush brush1 = new SolidBrush(drawingcolor);
-                gp.DrawString(strtowrite, fontType, brush1, newlinepoint, stringFormat);
+                using (Brush brush1 = new SolidBrush(drawingcolor))
+                {
+                    gp.DrawString(strtowrite, fontType, brush1, newlinepoint, stringFormat);
+                }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -812,8 +814,8 @@ namespace LabelPrinter
                 {
                     float last_word_size_len = 0;
                     last_word_size_len = gp.MeasureString(w.ToString(), fontType, 0, stringFormat).Width;
+                    using (Brush brush1 = new SolidBrush(drawingcolor))
                     {
-                        Brush brush1 = new SolidBrush(drawingcolor);
                         gp.DrawString(w.ToString(), fontType, brush1, newlinepoint, stringFormat);
                         newlinepoint.X += last_word_size_len + spaceinterval;
                     }
@@ -821,8 +823,10 @@ namespace LabelPrinter
             }
             else
             {
-                Brush brush1 = new SolidBrush(drawingcolor);
-                gp.DrawString(strtowrite, fontType, brush1, newlinepoint, stringFormat);
+                using (Brush brush1 = new SolidBrush(drawingcolor))
+                {
+                    gp.DrawString(strtowrite, fontType, brush1, newlinepoint, stringFormat);
+                }
             }
         }
         //标签文本打印，主要用于转换对象到图片
@@ -1106,13 +1110,17 @@ namespace LabelPrinter
                 //处理反白
                 if (CurrentLabelObject.blackbackground == true)
                 {
-                    Brush brushBackShadow = new SolidBrush(writeclor);
-                    gp.FillRectangle(brushBackShadow, new RectangleF(0, 0, areawidth, areaheight));//使用整个区域进行填充
+                    using (Brush brushBackShadow = new SolidBrush(writeclor))
+                    {
+                        gp.FillRectangle(brushBackShadow, new RectangleF(0, 0, areawidth, areaheight));//使用整个区域进行填充
+                    }
                 }
                 else if (CurrentLabelObject.transparent == false)
                 {
-                    Brush brushBackShadow = new SolidBrush(backclor);
-                    gp.FillRectangle(brushBackShadow, new RectangleF(0, 0, areawidth, areaheight));//使用整个区域进行填充
+                    using (Brush brushBackShadow = new SolidBrush(backclor))
+                    {
+                        gp.FillRectangle(brushBackShadow, new RectangleF(0, 0, areawidth, areaheight));//使用整个区域进行填充
+                    }
                 }
 
 
@@ -1172,6 +1180,7 @@ namespace LabelPrinter
                 // Resets all transforms so the next object starts from the page origin regardless
                 // of rounding from the inverse steps above.
                 gp.ResetTransform();
+                fonttype.Dispose();
             }
             catch (Exception)
             {

@@ -215,6 +215,7 @@ namespace LabelPrinter
                                 // longer above 2 points. A line that still does not fit is drawn
                                 // overflowing and is left out of blockWidth.
                                 fontSize -= 0.5f;
+                                font.Dispose();
                                 try
                                 {
                                     if (label.fontstyle == 0)
@@ -441,13 +442,19 @@ namespace LabelPrinter
             // reversed text. A transparent label fills nothing.
             if (label.blackbackground)
             {
-                graphics.FillRectangle((Brush)new SolidBrush(textColor), new RectangleF(0, 0, blockWidth, blockHeight));
+                using (Brush brush = new SolidBrush(textColor))
+                {
+                    graphics.FillRectangle(brush, new RectangleF(0, 0, blockWidth, blockHeight));
+                }
             }
             else
             {
                 if (!label.transparent)
                 {
-                    graphics.FillRectangle((Brush)new SolidBrush(backColor), new RectangleF(0, 0, blockWidth, blockHeight));
+                    using (Brush brush = new SolidBrush(backColor))
+                    {
+                        graphics.FillRectangle(brush, new RectangleF(0, 0, blockWidth, blockHeight));
+                    }
                 }
             }
             offsetY = 0.0f;
@@ -535,6 +542,7 @@ namespace LabelPrinter
             graphics.ScaleTransform(1 / label.charHZoom, 1);
             graphics.TranslateTransform(-position.X, -position.Y);
             graphics.ResetTransform();
+            font.Dispose();
         }
     }
 }

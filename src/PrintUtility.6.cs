@@ -557,11 +557,13 @@ namespace LabelPrinter
                 }
                 drawPoint2.Y = 0;
                 g.TranslateTransform(drawPoint2.X, drawPoint2.Y);
+                // One brush of each colour serves every module and caption character.
+                SolidBrush fcBrush = new SolidBrush(fcColor), bgBrush = new SolidBrush(bgcolor);
                 if (!transparent)
                 {
                     // The background is filled across the whole content box, caption included,
                     // before the bars are drawn over it.
-                    g.FillRectangle(new SolidBrush(bgcolor), new RectangleF(0, 0, contentWidth, contentHeight));
+                    g.FillRectangle(bgBrush, new RectangleF(0, 0, contentWidth, contentHeight));
                 }
                 // The bar origin is shifted by contentMargin. The shift is undone before the
                 // caption is drawn, because caption positions are relative to the content box and
@@ -581,13 +583,13 @@ namespace LabelPrinter
                                 // let the surface show through.
                                 if (qrcodeBitmatrix[xx, yy])
                                 {
-                                    g.FillRectangle(new SolidBrush(fcColor), new RectangleF(posX, posY, barscale, barscale));
+                                    g.FillRectangle(fcBrush, new RectangleF(posX, posY, barscale, barscale));
                                 }
                                 else
                                 {
                                     if (!transparent)
                                     {
-                                        g.FillRectangle(new SolidBrush(bgcolor), new RectangleF(posX, posY, barscale, barscale));
+                                        g.FillRectangle(bgBrush, new RectangleF(posX, posY, barscale, barscale));
                                     }
                                 }
 
@@ -631,14 +633,14 @@ namespace LabelPrinter
                             {
                                 if (o.textposition == 0)
                                 {
-                                    g.FillRectangle(new SolidBrush(fcColor), new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
+                                    g.FillRectangle(fcBrush, new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
                                 }
                                 else if (o.textposition == 1)
                                 {
                                     // Above-text layout: stretched bars grow upward from the
                                     // common bottom edge. barLength - barAreaHeight becomes
                                     // negative, which extends the bar into the caption band above.
-                                    g.FillRectangle(new SolidBrush(fcColor), new RectangleF(drawGapWidth, (barLength - barAreaHeight), barscale, barAreaHeight));
+                                    g.FillRectangle(fcBrush, new RectangleF(drawGapWidth, (barLength - barAreaHeight), barscale, barAreaHeight));
                                 }
 
                             }
@@ -648,11 +650,11 @@ namespace LabelPrinter
                                 {
                                     if (o.textposition == 0)
                                     {
-                                        g.FillRectangle(new SolidBrush(bgcolor), new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
+                                        g.FillRectangle(bgBrush, new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
                                     }
                                     else if (o.textposition == 1)
                                     {
-                                        g.FillRectangle(new SolidBrush(bgcolor), new RectangleF(drawGapWidth, (barLength - barAreaHeight), barscale, barAreaHeight));
+                                        g.FillRectangle(bgBrush, new RectangleF(drawGapWidth, (barLength - barAreaHeight), barscale, barAreaHeight));
                                     }
                                 }
                             }
@@ -661,13 +663,13 @@ namespace LabelPrinter
                         {
                             if (barDataChar[j] == '1')
                             {
-                                g.FillRectangle(new SolidBrush(fcColor), new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
+                                g.FillRectangle(fcBrush, new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
                             }
                             else
                             {
                                 if (!transparent)
                                 {
-                                    g.FillRectangle(new SolidBrush(bgcolor), new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
+                                    g.FillRectangle(bgBrush, new RectangleF(drawGapWidth, 0, barscale, barAreaHeight));
                                 }
                             }
 
@@ -699,7 +701,7 @@ namespace LabelPrinter
                         // 13 fill the 42 modules starting at module 61. This needs at least 13
                         // characters in RawData. A shorter value throws, and the method's outer
                         // handler ends the drawing.
-                        g.DrawString(labelData.Substring(0, 1), textFont1, new SolidBrush(fcColor), 0, drawTextPosY, stringFormat);
+                        g.DrawString(labelData.Substring(0, 1), textFont1, fcBrush, 0, drawTextPosY, stringFormat);
                         drawGapCharWidth = 15 * barscale;
                         float textWidthSum = 0;
                         char[] textSplitChar = labelData.Substring(1, 6).ToCharArray();
@@ -717,7 +719,7 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
@@ -736,7 +738,7 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
@@ -771,7 +773,7 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
@@ -790,7 +792,7 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
@@ -812,7 +814,7 @@ namespace LabelPrinter
                         // from module 19, digits 7 to 11 fill 35 modules from module 59, and digit
                         // 12 sits at module 104. The match also covers "UPC-A Alt". RawData must
                         // hold at least 12 characters.
-                        g.DrawString(labelData.Substring(0, 1), textFont1, new SolidBrush(fcColor), 0, drawTextPosY, stringFormat);
+                        g.DrawString(labelData.Substring(0, 1), textFont1, fcBrush, 0, drawTextPosY, stringFormat);
                         drawGapCharWidth = 19 * barscale;
                         float textWidthSum = 0;
                         char[] textSplitChar = labelData.Substring(1, 5).ToCharArray();
@@ -829,7 +831,7 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
@@ -848,13 +850,13 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
 
                         drawGapCharWidth = 104 * barscale;
-                        g.DrawString(labelData.Substring(11, 1), textFont1, new SolidBrush(fcColor), drawGapCharWidth, drawTextPosY, stringFormat);
+                        g.DrawString(labelData.Substring(11, 1), textFont1, fcBrush, drawGapCharWidth, drawTextPosY, stringFormat);
                     }
                     else if (o.barcodekind.IndexOf("UPC-E") != -1)
                     {
@@ -872,7 +874,7 @@ namespace LabelPrinter
                         // UPC-E caption layout. Digit 1 sits at x 0, digits 2 to 7 fill 42 modules
                         // from module 12, and digit 8 sits at module 60. RawData must hold at
                         // least 8 characters.
-                        g.DrawString(labelData.Substring(0, 1), textFont1, new SolidBrush(fcColor), 0, drawTextPosY, stringFormat);
+                        g.DrawString(labelData.Substring(0, 1), textFont1, fcBrush, 0, drawTextPosY, stringFormat);
                         drawGapCharWidth = 12 * barscale;
                         float textWidthSum = 0;
                         char[] textSplitChar = labelData.Substring(1, 6).ToCharArray();
@@ -887,14 +889,14 @@ namespace LabelPrinter
                         foreach (char textC in textSplitChar)
                         {
                             SizeF textFontSizeSplit = g.MeasureString(textC.ToString(), textFont1, 0, stringFormat);
-                            Brush b = new SolidBrush(fcColor);
+                            Brush b = fcBrush;
                             g.DrawString(textC.ToString(), textFont1, b, textDrawPoint, stringFormat);
                             textDrawPoint.X = textDrawPoint.X + textFontSizeSplit.Width + chargap;
                         }
 
 
                         drawGapCharWidth = 60 * barscale;
-                        g.DrawString(labelData.Substring(7, 1), textFont1, new SolidBrush(fcColor), drawGapCharWidth, drawTextPosY, stringFormat);
+                        g.DrawString(labelData.Substring(7, 1), textFont1, fcBrush, drawGapCharWidth, drawTextPosY, stringFormat);
 
 
                     }
@@ -911,6 +913,10 @@ namespace LabelPrinter
                 // The transform is reset so the next element starts from an identity transform,
                 // whatever the rotation was.
                 g.ResetTransform();
+                fcBrush.Dispose();
+                bgBrush.Dispose();
+                textFont1?.Dispose();
+                barbitmap?.Dispose();
                 // Drawn sizes are stored back in millimetres by dividing by editX. barcodeWidth is
                 // the bars only, and barcodetextWidth is the wider of bars and caption.
                 o.barcodeWidth = barWidth / editX;

@@ -203,11 +203,14 @@ namespace LabelPrinter
                 Rectangle r = new Rectangle(0, 0, newwidth, newheight);
                 bitmapGraphics.DrawImage(srcbitmap, r, 0, 0, srcbitmap.Width, srcbitmap.Height, GraphicsUnit.Pixel);
                 bitmapGraphics.Dispose();
+                srcbitmap.Dispose();
                 if (OutTransparentTag)
                 {
                     // The opaque bitmap is replaced by a new one where pixels whose weighted grey
                     // level is 250 or more get alpha 0, so only near-white becomes see-through.
+                    Bitmap opaque = bitmap;
                     bitmap = ToTransparentBitmap(bitmap, labelDPI, 250);
+                    opaque.Dispose();
                 }
             }
             catch (Exception)
@@ -402,9 +405,12 @@ namespace LabelPrinter
                 Rectangle r = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
                 bitmapGraphics.DrawImage(srcbitmap, r, 0, 0, srcbitmap.Width, srcbitmap.Height, GraphicsUnit.Pixel);
                 bitmapGraphics.Dispose();
+                srcbitmap.Dispose();
                 if (OutTransparentTag)
                 {
+                    Bitmap opaque = bitmap;
                     bitmap = ToTransparentBitmap(bitmap, DPI, 250);
+                    opaque.Dispose();
                 }
             }
             catch (Exception)
@@ -432,10 +438,8 @@ namespace LabelPrinter
 
                 Image srcimg = null;
                 Bitmap newimg = null;
-                using (MemoryStream stream = new MemoryStream(CurrLab.imagedata))
-                {
-                    srcimg = Image.FromStream(stream);
-                }
+                // The stream is left open: GDI+ reads from it for as long as the image lives.
+                srcimg = Image.FromStream(new MemoryStream(CurrLab.imagedata));
                 float h, v;
                 h = CurrLab.hscale;
                 v = CurrLab.vscale;
@@ -460,12 +464,15 @@ namespace LabelPrinter
                 Rectangle r = new Rectangle(0, 0, width, height);
                 g.DrawImage(srcimg, r, 0, 0, srcimg.Width, srcimg.Height, GraphicsUnit.Pixel);
                 g.Dispose();
+                srcimg.Dispose();
 
                 if (CurrLab.transparent)
                 {
                     // Images use a lower threshold (240) than barcodes, so light greys also become
                     // transparent.
+                    Bitmap opaque = newimg;
                     newimg = ToTransparentBitmap(newimg, DPI, 240);
+                    opaque.Dispose();
                 }
 
                 // Rotation is about the object's top-left corner; ResetTransform afterwards clears
@@ -489,6 +496,7 @@ namespace LabelPrinter
                     LabelGraphics.RotateTransform(0);
                 LabelGraphics.DrawImageUnscaled(newimg, 0, 0);
                 LabelGraphics.ResetTransform();
+                newimg.Dispose();
             }
             catch (Exception)
             {

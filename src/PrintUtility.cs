@@ -1027,18 +1027,20 @@ namespace LabelPrinter
 
 			//首先计算出标签图片的宽度和高度(像素数值)
 
+			Bitmap myimage = null;
+			Graphics thisgra = null;
 			try
 			{
 				float labelwidth = thiszmlabel.pageleftedges + thiszmlabel.pagerightedges + thiszmlabel.labelwidth * thiszmlabel.labelcolumnnum + thiszmlabel.labelcolumngap * (thiszmlabel.labelcolumnnum - 1);
 				float labelheight = thiszmlabel.labelheight * thiszmlabel.labelrownum + thiszmlabel.labelrowgap * (thiszmlabel.labelrownum - 1);
 				// Pixel size comes from the mm dimensions at the printer dpi, rounded with + 0.5,
 				// the same way as the blank-label command above.
-				Bitmap myimage = new Bitmap((int)(labelwidth * thiszmprinter.printerdpi / 25.4f + .5f), (int)(labelheight * thiszmprinter.printerdpi / 25.4f + .5f), PixelFormat.Format32bppArgb);
+				myimage = new Bitmap((int)(labelwidth * thiszmprinter.printerdpi / 25.4f + .5f), (int)(labelheight * thiszmprinter.printerdpi / 25.4f + .5f), PixelFormat.Format32bppArgb);
 
 				// The bitmap keeps the printer dpi, so mm-based drawing maps one to one onto print
 				// dots.
 				myimage.SetResolution(thiszmprinter.printerdpi, thiszmprinter.printerdpi);
-				Graphics thisgra = Graphics.FromImage(myimage);
+				thisgra = Graphics.FromImage(myimage);
 
 				thisgra.Clear(Color.White);//先完全擦除为白纸张
 
@@ -1062,7 +1064,9 @@ namespace LabelPrinter
 			catch
 			{
 				// Any drawing or allocation error, for example a zero or negative size, returns
-				// null instead of throwing.
+				// null instead of throwing, and what was made is released.
+				thisgra?.Dispose();
+				myimage?.Dispose();
 				return null;
 			}
 		}
