@@ -97,6 +97,7 @@ namespace LabelPrinter
             // letting the page finish before the caller continues.
             AutoResetEvent threadsleepevent = new AutoResetEvent(false);          //信号池    Ready for signal! 
             threadsleepevent.WaitOne(printtime + 1000);
+            threadsleepevent.Dispose();
         }
 
 
